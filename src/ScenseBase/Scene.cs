@@ -33,7 +33,7 @@ namespace ScenseBase
         public ClickMessage New_ClickMessage = new ClickMessage();
         public Paramets N_Paramets = null;
         public Hitinfo m_HItInfo_YYF = new Hitinfo();
-        public PointH YF_AddFirstPoint = new PointH();
+        public PointH YF_AddFirstPoint = null;
         public float XLine = 0;
         public float YLine = 0;
         public float m_floorheigth = 2800;
@@ -140,6 +140,7 @@ namespace ScenseBase
         {
             m_curop = getOperateror(name);
             m_bSelectOp = false;
+            YF_AddFirstPoint = null;
             m_curop.OnBeginOp();
         }
 
