@@ -1,4 +1,5 @@
 using System.Linq;
+using System.Reflection;
 using System.Windows.Forms;
 using ElteRel;
 using ScenseBase;
@@ -63,6 +64,20 @@ namespace ElteRel.Tests
             }
             Click(form.m_scene, xy[0] + 1, xy[1] + 1, MouseButtons.Right);
             return Floors(form.m_scene).FirstOrDefault();
+        }
+
+        /// <summary>
+        /// 在显示着的长度框里输入并回车
+        /// </summary>
+        public static void TypeInBox(TextBox box, string text)
+        {
+            box.Text = text;
+            typeof(Control).GetMethod("OnKeyDown", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(box, new object[] { new KeyEventArgs(Keys.Return) });
+        }
+
+        public static TextBox[] ShownBoxes(Scene sc)
+        {
+            return sc.m_drawpanel.Controls.OfType<TextBox>().Where(x => x.Visible).ToArray();
         }
 
         public static Ground[] Floors(Scene sc)
