@@ -1001,6 +1001,7 @@ namespace ElteRel
             if (retvalue)
             {
                 Helper_DrawGraph.N_SetPointsIsArc(m_points);
+                New_CalCenter();
             }
             return retvalue;
         }

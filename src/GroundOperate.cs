@@ -487,7 +487,7 @@ namespace ElteRel
                             CYNENORTextLine.TextLine text1 = m_curGround.N_Set_One_Dim(prenextPT[0], prenextPT[1],
                                 new System.Windows.Forms.KeyEventHandler(UpOnePoint), isShow);
                             CYNENORTextLine.TextLine text2 = m_curGround.N_Set_Two_Dim(prenextPT[1], prenextPT[2],
-                                new System.Windows.Forms.KeyEventHandler(UpOnePoint), isShow);
+                                new System.Windows.Forms.KeyEventHandler(UpTwoPoint), isShow);
                             text1.showtxt.KeyDown -= UpOnePoint;
                             text1.showtxt.KeyDown += UpOnePoint;
 
@@ -504,7 +504,7 @@ namespace ElteRel
                             m_scene.New_ClickMessage.N_PointType = YYF_Cur_Point.N_Type.ToString(); 
                             m_scene.New_ClickMessage.Y_N_Radius = YYF_Cur_Point.N_Radius;
                         }
-                        else if (hitobj.m_hitstate == HIT_STATE.HIT_TEXT)
+                        else if (hitobj.m_hitstate == HIT_STATE.HIT_AREA)
                         {
                             PointH cur_textpt = m_curGround.TextPos;
                             System.Drawing.RectangleF textRact = new System.Drawing.RectangleF(cur_textpt.X - 700, cur_textpt.Y - 600, 1400, 1200);
