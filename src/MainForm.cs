@@ -54,7 +54,7 @@ namespace ElteRel
             MainMenuStrip = menu;
 
             m_propertygrid.SelectedObject = m_scene.New_ClickMessage;
-            m_propertygrid.PropertyValueChanged += (s, e) => UpdateValue(e.ChangedItem);
+            m_propertygrid.PropertyValueChanged += (s, e) => UpdateValue(e.ChangedItem.PropertyDescriptor.Name);
             m_scene.m_drawpanel.MouseDown += (s, e) => m_propertygrid.Refresh();
             m_scene.Drawn += (s, e) => DrawSmallMap();
         }
@@ -69,14 +69,14 @@ namespace ElteRel
         /// <summary>
         /// 属性栏的修改交给当前工具
         /// </summary>
-        public void UpdateValue(GridItem item)
+        public void UpdateValue(string name)
         {
             BaseOperate op = m_scene.getCurOperater();
             if (op != null)
             {
-                if (item.PropertyDescriptor.Name == "N_IsLock")
+                if (name == "N_IsLock")
                 {
-                    op.AddLock((bool)item.Value);
+                    op.AddLock(m_scene.New_ClickMessage.N_IsLock);
                 }
                 else
                 {

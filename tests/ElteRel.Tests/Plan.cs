@@ -1,3 +1,4 @@
+using System;
 using System.Linq;
 using System.Reflection;
 using System.Windows.Forms;
@@ -78,6 +79,36 @@ namespace ElteRel.Tests
         public static TextBox[] ShownBoxes(Scene sc)
         {
             return sc.m_drawpanel.Controls.OfType<TextBox>().Where(x => x.Visible).ToArray();
+        }
+
+        /// <summary>
+        /// 做 act，关掉其间弹出的消息框，返回其文字
+        /// </summary>
+        public static string AnswerMessageBox(Action act)
+        {
+            string text = null;
+            Timer timer = new Timer { Interval = 50 };
+            timer.Tick += (s, e) =>
+            {
+                foreach (Form box in Application.OpenForms.Cast<Form>().Where(x => x.GetType().Name == "MessageBoxForm").ToList())
+                {
+                    text = (string)box.GetType().GetField("msgbox_text", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(box);
+                    box.Close();
+                }
+            };
+            timer.Start();
+            act();
+            timer.Stop();
+            return text;
+        }
+
+        /// <summary>
+        /// 在属性栏改一项
+        /// </summary>
+        public static void SetProperty(MainForm form, string name, object value)
+        {
+            typeof(ClickMessage).GetProperty(name).SetValue(form.m_scene.New_ClickMessage, value);
+            form.UpdateValue(name);
         }
 
         public static Ground[] Floors(Scene sc)
