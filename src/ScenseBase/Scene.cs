@@ -492,7 +492,24 @@ namespace ScenseBase
             {
                 g.DrawImage(m_backImage, 0, 0, m_backImage.Width * 10, m_backImage.Height * 10);
             }
-            foreach (DrawObject obj in m_house.GetDrawOrder().Concat(m_temps))
+            List<DrawObject> order = m_house.GetDrawOrder();
+            if (New_ShowInsertBackImg)
+            {
+                //libgdiplus 的 TextureBrush 不理 ImageAttributes：地面画在另一层，按 n_backAttributes 半透明贴上
+                using (Bitmap layer = new Bitmap(m_frame.Width, m_frame.Height))
+                {
+                    m_framegraphics = Graphics.FromImage(layer);
+                    m_framegraphics.Transform = GetPlanMatrix();
+                    order.Where(x => x.ClassName == "floor").ToList().ForEach(x => x.draw());
+                    m_framegraphics.Dispose();
+                    m_framegraphics = g;
+                    g.ResetTransform();
+                    g.DrawImage(layer, new Rectangle(Point.Empty, layer.Size), 0, 0, layer.Width, layer.Height, GraphicsUnit.Pixel, n_backAttributes);
+                    g.Transform = GetPlanMatrix();
+                }
+                order = order.Where(x => x.ClassName != "floor").ToList();
+            }
+            foreach (DrawObject obj in order.Concat(m_temps))
             {
                 obj.draw();
                 g = getGraphics();
