@@ -96,11 +96,6 @@ namespace ElteRel
             return retinfo;
         }
 
-        public override bool onhitrect(RectangleF selectrec)
-        {
-            return selectrec.Contains(m_start) && selectrec.Contains(m_end);
-        }
-
         public void draw(Graphics g)
         {
             PointF[] pts = GetSidePoints().Select(x => (PointF)x).ToArray();

@@ -80,7 +80,7 @@ namespace CYNENORTextLine
 
         public override void draw()
         {
-            if (!Visible || startPt == null || endPt == null)
+            if (!Visible)
             {
                 return;
             }

@@ -32,8 +32,8 @@ namespace ScenseBase
         {
             List<PointH> candidates = m_objects.OfType<Wall>().SelectMany(x => x.GetSidePoints()).ToList();
             candidates.AddRange(pts.Where(x => x != exclude));
-            PointH nearpt = CalTool.New_GetMinLength(candidates, cur, dis);
-            return new PointH((nearpt ?? cur).X, (nearpt ?? cur).Y, cur.Z);
+            PointH nearpt = CalTool.New_GetMinLength(candidates, cur, dis) ?? cur;
+            return new PointH(nearpt.X, nearpt.Y, cur.Z);
         }
 
         public void New_Set_CengJi(DrawObject obj)

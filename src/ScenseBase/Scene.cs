@@ -230,9 +230,9 @@ namespace ScenseBase
 
         public void ResetTempObject()
         {
-            foreach (TextBox box in m_temps.Select(x => x as CYNENORTextLine.TextLine).Where(x => x != null).Select(x => x.showtxt))
+            foreach (CYNENORTextLine.TextLine line in m_temps.OfType<CYNENORTextLine.TextLine>())
             {
-                box.Visible = false;
+                line.showtxt.Visible = false;
             }
             m_temps = new List<DrawObject>();
         }
