@@ -168,7 +168,7 @@ namespace ElteRel
             m_pid3d = oldgrund.pid3d;
             m_GroundColor = oldgrund.GroundColor;
             groundType = oldgrund.groundType;
-            Center = oldgrund.Center;
+            Center = oldgrund.Center.Clone();
             isRoomGround = oldgrund.isRoomGround;
             BodyRect = oldgrund.BodyRect;
             groundType = oldgrund.groundType;
@@ -180,7 +180,7 @@ namespace ElteRel
             m_spec = (oldgrund.m_spec);
             faterRoom = oldgrund.faterRoom;
             MapAngle = (oldgrund.MapAngle);
-            TextPos = (oldgrund.TextPos);
+            TextPos = (oldgrund.TextPos.Clone());
             iscalareal = (oldgrund.iscalareal);
             N_Floorheight = (oldgrund.N_Floorheight);
         }

@@ -804,7 +804,7 @@ namespace ElteRel
             keydown = keydown.ToLower();
             int a = 0;
             bool b = Int32.TryParse(keydown, out a);
-            if (b)
+            if (b && m_curGround != null && m_curGround.m_textlineOne != null)
             {
                 m_curGround.m_textlineOne.showtxt.Visible = true;
                 m_curGround.m_textlineOne.m_IsAddTxtLine = true;

@@ -28,6 +28,9 @@ namespace ElteRel.Tests
             Assert.Equal(12f, m_scene.New_ClickMessage.Ground_Area);
             Assert.Equal(4000f, m_scene.New_ClickMessage.Y_N_Kuan);
             Assert.Equal("地面", m_scene.New_ClickMessage.Y_N_Name);
+
+            Plan.Key(m_scene, Keys.D5);
+            Assert.Empty(Plan.ShownBoxes(m_scene));
             m_form.Close();
         }
 
@@ -190,6 +193,13 @@ namespace ElteRel.Tests
             Assert.Equal(new PointH(3500, -500), floor.Points[0]);
             Plan.Menu(m_form, "地面", "镜像");
             Assert.Equal(new PointH(500, -500), floor.Points[0]);
+
+            PointH center = floor.Center.Clone();
+            PointH label = floor.TextPos.Clone();
+            Ground copy = (Ground)floor.clone();
+            copy.rotate(new PointH(0, 0), 90);
+            Assert.Equal(center, floor.Center);
+            Assert.Equal(label, floor.TextPos);
 
             Plan.Click(m_scene, 6000, 6000);
             Assert.False(floor.isSelected());

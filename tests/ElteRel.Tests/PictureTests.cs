@@ -36,6 +36,7 @@ namespace ElteRel.Tests
             Assert.Equal("dz_cz02", left.pid3d);
             Assert.Equal(new Size(600, 600), left.imgsize);
             Assert.Equal("dz_mb01", right.pid3d);
+            Plan.Key(sc, Keys.D5);
 
             sc.DoDropFile(MapPath(form, "dz_mb03"), new PointH(6000, 1500));
             Assert.Equal("dz_mb03", right.pid3d);
