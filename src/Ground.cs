@@ -160,29 +160,29 @@ namespace ElteRel
             }
         }
 
-        public void setByoldGround(Ground oldgrund)
+        public void setByoldGround(Ground oldground)
         {
-            m_image = oldgrund.gimg;
-            m_size = oldgrund.imgsize;
-            m_thickness = oldgrund.thickness;
-            m_pid3d = oldgrund.pid3d;
-            m_GroundColor = oldgrund.GroundColor;
-            groundType = oldgrund.groundType;
-            Center = oldgrund.Center.Clone();
-            isRoomGround = oldgrund.isRoomGround;
-            BodyRect = oldgrund.BodyRect;
-            groundType = oldgrund.groundType;
-            assowall = oldgrund.assowall;
-            areal = oldgrund.areal;
-            elev = oldgrund.elev;
-            m_category = (oldgrund.m_category);
-            m_categoryex = (oldgrund.m_categoryex);
-            m_spec = (oldgrund.m_spec);
-            faterRoom = oldgrund.faterRoom;
-            MapAngle = (oldgrund.MapAngle);
-            TextPos = (oldgrund.TextPos.Clone());
-            iscalareal = (oldgrund.iscalareal);
-            N_Floorheight = (oldgrund.N_Floorheight);
+            m_image = oldground.gimg;
+            m_size = oldground.imgsize;
+            m_thickness = oldground.thickness;
+            m_pid3d = oldground.pid3d;
+            m_GroundColor = oldground.GroundColor;
+            groundType = oldground.groundType;
+            Center = oldground.Center.Clone();
+            isRoomGround = oldground.isRoomGround;
+            BodyRect = oldground.BodyRect;
+            groundType = oldground.groundType;
+            assowall = oldground.assowall;
+            areal = oldground.areal;
+            elev = oldground.elev;
+            m_category = oldground.m_category;
+            m_categoryex = oldground.m_categoryex;
+            m_spec = oldground.m_spec;
+            faterRoom = oldground.faterRoom;
+            MapAngle = oldground.MapAngle;
+            TextPos = oldground.TextPos.Clone();
+            iscalareal = oldground.iscalareal;
+            N_Floorheight = oldground.N_Floorheight;
         }
 
         public PointH Center
@@ -287,8 +287,7 @@ namespace ElteRel
 
         public Room GetGroundRoom()
         {
-            Room wallroom = faterRoom;
-            return wallroom;
+            return faterRoom;
         }
 
         public override RectangleF getRect()
@@ -727,7 +726,6 @@ namespace ElteRel
             {
                 return false;
             }
-            GraphicsPath gp = new GraphicsPath();
             PointF[] pts = new PointF[m_points.Count];
             bool flag = true;
             for (int i = 0; i < m_points.Count; i++)
@@ -874,8 +872,8 @@ namespace ElteRel
                 tb.WrapMode = WrapMode.Tile;
                 RectangleF rf = wallpath.GetBounds();
                 tb.TranslateTransform(rf.X, rf.Y);
-                float xs = (float)imgsize.Width / (float) m_image.Width;
-                float ys = (float)imgsize.Height / (float)m_image.Height;
+                float xs = (float)imgsize.Width / m_image.Width;
+                float ys = (float)imgsize.Height / m_image.Height;
                 tb.ScaleTransform(xs, ys);
                 g.FillPath(tb, wallpath);
                 tb.Dispose();
@@ -1404,8 +1402,8 @@ namespace ElteRel
                         }
                         if (iscalvalue == false)
                         {
-                            m_TextPos.X = Convert.ToSingle((Newxs[0] + Newxs[1])) / 2;
-                            m_TextPos.Y = Convert.ToSingle((Newys[0] + Newys[1])) / 2;
+                            m_TextPos.X = (Newxs[0] + Newxs[1]) / 2;
+                            m_TextPos.Y = (Newys[0] + Newys[1]) / 2;
                         }
                     }
                 }
@@ -1464,36 +1462,33 @@ namespace ElteRel
 
         public float New_CalAreal()
         {
-           List<PointH> addpt=new List<PointH>();
-           List<PointH> qianpt=new List<PointH>();
+           List<PointH> cornerpts=new List<PointH>();
+           List<PointH> arcpts=new List<PointH>();
             //分圆弧和其他点
-            PointH curpt;
             foreach (PointH pt in m_points)
             {
-                curpt = pt;
-                if (curpt.N_Type == PointHType.N_ENDARC)
+                if (pt.N_Type == PointHType.N_ENDARC)
                 {
-                    addpt.Add(curpt);
+                    cornerpts.Add(pt);
                 }
                 else
                 {
-                    qianpt.Add(curpt);
+                    arcpts.Add(pt);
                 }
             }
 
             double arcValue=0d; //圆弧 的面积
-            foreach (PointH arcpt in qianpt)
+            foreach (PointH arcpt in arcpts)
             {
-                curpt = arcpt;
-                double arcPT=curpt.N_EndAng/180f*Math.PI;//弧度
-                float ang = curpt.N_EndAng;//°
+                double arcRadian=arcpt.N_EndAng/180f*Math.PI;//弧度
+                float ang = arcpt.N_EndAng;//°
                 //计算扇形面积
                 //S扇=n圆的2次方／360 
                 //S扇=nπ圆的2次方／360=１／2ｒｌ 扇 
                 //式中，n表示圆心角的度数，圆的2次方表示扇形所在圆的半径的平方，Pi表示圆周率，数值等于3。14159265；l 表示扇形的弧长。s表示扇形的面积。 这两个公式之间的联系在于I=nπ圆。
-                double areavalue = 0.5 * (curpt.N_Radius * curpt.N_Radius) * (Math.PI * ang / 180 - Math.Sin(arcPT))/1000000.0d;
+                double areavalue = 0.5 * (arcpt.N_Radius * arcpt.N_Radius) * (Math.PI * ang / 180 - Math.Sin(arcRadian))/1000000.0d;
 
-                bool ishavearc = CalTool.TestPointInGraph(addpt, curpt); //判断当前这点是否在多边形包住的圆弧内
+                bool ishavearc = CalTool.TestPointInGraph(cornerpts, arcpt); //判断当前这点是否在多边形包住的圆弧内
                 if (ishavearc == true)
                 {
                     arcValue = arcValue - areavalue; //如果再多边形包围里 面积减去这个扇形弧度
@@ -1503,13 +1498,13 @@ namespace ElteRel
                     arcValue = arcValue + areavalue;
                 }
             }
-            double arctmpvalue = 0;
-            if (addpt.Count >= 3)
+            double polygonvalue = 0;
+            if (cornerpts.Count >= 3)
             {
-                arctmpvalue = Convert.ToDouble(cal.CalAreal(addpt) / 1000000.0f); //除100万是：㎡单位的 CalTool.CalAreal 计算的是 mm²
+                polygonvalue = Convert.ToDouble(cal.CalAreal(cornerpts) / 1000000.0f); //除100万是：㎡单位的 CalTool.CalAreal 计算的是 mm²
                 
             }
-            m_areal = Convert.ToSingle(Math.Round(arctmpvalue + arcValue, 2));  //多边形面积加上圆弧部分的面积
+            m_areal = Convert.ToSingle(Math.Round(polygonvalue + arcValue, 2));  //多边形面积加上圆弧部分的面积
           
             return m_areal;
         }
