@@ -67,7 +67,7 @@ namespace ElteRel
         private float m_areal = 0f;
         private bool m_bShowText = true; //是否显示文字
         public Room m_room = null;
-        private float m_mapange = 0f;
+        private float m_mapangle = 0f;
         private PointH m_TextPos = new PointH(-50000, -50000);
         private bool m_bCalAreal = true; //是否计算面积
         public bool m_bShowAreal = true; //是否显示面积
@@ -114,8 +114,8 @@ namespace ElteRel
 
         public float MapAngle
         {
-            get { return m_mapange; }
-            set { m_mapange = value; }
+            get { return m_mapangle; }
+            set { m_mapangle = value; }
         }
 
         public bool isShowText

@@ -9,7 +9,7 @@ namespace ElteRel
     {
         Ground m_curGround = null;
         GroundOp m_opstate = GroundOp.G_CREAT_NO;
-        List<PointH> m_GrounPoints = new List<PointH>();
+        List<PointH> m_GroundPoints = new List<PointH>();
 
         PointH YYF_Mouse_DownPoint = new PointH();
         PointH YYF_Cur_Point = new PointH();
@@ -48,7 +48,7 @@ namespace ElteRel
         private void CreateGround()
         {
             m_opstate = GroundOp.G_CREAT_FIRST;
-            m_GrounPoints = new List<PointH>();
+            m_GroundPoints = new List<PointH>();
             m_curGround = (Ground)instanceobject();
             m_curGround.Y_isAdd = true;
             m_curGround.isRoomGround = false;
@@ -123,14 +123,11 @@ namespace ElteRel
 
         public override DrawObject instanceobject()
         {
-            Ground obj = null;
             HouseStyle curstyle = this.m_scene.getcurHouseStyle();
             if (curstyle != null)
                 curstyle.getColorStyles();
 
-            obj = new Ground(this.m_scene, "客厅");
-
-            return obj;
+            return new Ground(this.m_scene, "客厅");
         }
 
         public void redraw()
@@ -507,8 +504,8 @@ namespace ElteRel
                         else if (hitobj.m_hitstate == HIT_STATE.HIT_AREA)
                         {
                             PointH cur_textpt = m_curGround.TextPos;
-                            System.Drawing.RectangleF textRact = new System.Drawing.RectangleF(cur_textpt.X - 700, cur_textpt.Y - 600, 1400, 1200);
-                            if (textRact.Contains(new System.Drawing.Point(x, y)))
+                            System.Drawing.RectangleF textRect = new System.Drawing.RectangleF(cur_textpt.X - 700, cur_textpt.Y - 600, 1400, 1200);
+                            if (textRect.Contains(new System.Drawing.Point(x, y)))
                             {
                                 m_opstate = GroundOp.G_Move_String;
                             }
@@ -561,14 +558,14 @@ namespace ElteRel
             }
         }
 
-        public void N_InsertPoint(PointH inserPT)
+        public void N_InsertPoint(PointH insertPT)
         {
             if (m_curGround != null)
             {
                 List<PointH> curPoints = m_curGround.Clone_Points();
                 for (int i = 0; i < curPoints.Count; i++)
                 {
-                    double dis = CalTool.GetLineLength(curPoints[i], inserPT);
+                    double dis = CalTool.GetLineLength(curPoints[i], insertPT);
                     if (dis < 100)
                     {
                         m_curGround.N_RemovePT(i);
@@ -580,7 +577,7 @@ namespace ElteRel
                 for (int i = 0; i < curPoints.Count - 1; i++)
                 {
                     float modyDis = 1000;
-                    PointH modyPT = CalTool.GetClosePt(curPoints[i], curPoints[i + 1], inserPT, false, ref modyDis);
+                    PointH modyPT = CalTool.GetClosePt(curPoints[i], curPoints[i + 1], insertPT, false, ref modyDis);
                     if (modyDis <= 100)
                     {
                         m_curGround.N_AddPT(modyPT, i + 1);
@@ -608,17 +605,17 @@ namespace ElteRel
                     try
                     {
                         System.Windows.Forms.TextBox txt = (System.Windows.Forms.TextBox)sender;
-                        float a = 0;
-                        bool b = float.TryParse(txt.Text, out a);
-                        if (!b || a <= 10 || a >= 200000)
+                        float length = 0;
+                        bool isNumber = float.TryParse(txt.Text, out length);
+                        if (!isNumber || length <= 10 || length >= 200000)
                         {
                             return;
                         }
                         PointH prePT = m_curGround.Points.Last();
                         PointH curPT = m_curGround.GetLastPoint();
                         float angle = (float)CalTool.GetLineAngle(prePT, curPT);
-                        float xdis = a * (float)Math.Cos(angle);
-                        float ydis = -a * (float)Math.Sin(angle);
+                        float xdis = length * (float)Math.Cos(angle);
+                        float ydis = -length * (float)Math.Sin(angle);
                         PointH newpt = new PointH(prePT.X + xdis, prePT.Y + ydis);
 
                         m_curGround.AddPoint(newpt, true);
@@ -651,11 +648,11 @@ namespace ElteRel
                             PointH nextPT = prenextPT[1];
 
                             System.Windows.Forms.TextBox txt = (System.Windows.Forms.TextBox)sender;
-                            float a = Convert.ToSingle(txt.Text);
+                            float length = Convert.ToSingle(txt.Text);
 
                             float angle = (float)CalTool.GetLineAngle(prePT, nextPT);
-                            float xdis = a * (float)Math.Cos(angle);
-                            float ydis = -a * (float)Math.Sin(angle);
+                            float xdis = length * (float)Math.Cos(angle);
+                            float ydis = -length * (float)Math.Sin(angle);
                             PointH newpt = new PointH(prePT.X + xdis, prePT.Y + ydis);
                             UpPoint(YYF_Cur_Point, newpt);
                         }
@@ -681,14 +678,14 @@ namespace ElteRel
                         {
 
                             System.Windows.Forms.TextBox txt = (System.Windows.Forms.TextBox)sender;
-                            float a = Convert.ToSingle(txt.Text);
+                            float length = Convert.ToSingle(txt.Text);
 
                             PointH prePT = prenextPT[2];
                             PointH nextPT = prenextPT[1];
 
                             float angle = (float)CalTool.GetLineAngle(prePT, nextPT);
-                            float xdis = a * (float)Math.Cos(angle);
-                            float ydis = -a * (float)Math.Sin(angle);
+                            float xdis = length * (float)Math.Cos(angle);
+                            float ydis = -length * (float)Math.Sin(angle);
                             PointH newpt = new PointH(prePT.X + xdis, prePT.Y + ydis);
                             UpPoint(YYF_Cur_Point, newpt);
                         }
@@ -759,7 +756,7 @@ namespace ElteRel
                         {
                             m_curGround.N_AutoCalFloorheight = false;
                             m_curGround.N_Floorheight = m_scene.New_ClickMessage.N_Roomheight;
-                            System.Collections.Generic.List<Wall> listwalls = m_curGround.m_room.getwalls();
+                            List<Wall> listwalls = m_curGround.m_room.getwalls();
                             foreach (Wall oneWall in listwalls)
                             {
                                 oneWall.wallheight = m_scene.New_ClickMessage.N_Roomheight;
@@ -802,9 +799,9 @@ namespace ElteRel
         public override void New_KeyDown(string keydown)
         {
             keydown = keydown.ToLower();
-            int a = 0;
-            bool b = Int32.TryParse(keydown, out a);
-            if (b && m_curGround != null && m_curGround.m_textlineOne != null)
+            int number = 0;
+            bool isNumber = Int32.TryParse(keydown, out number);
+            if (isNumber && m_curGround != null && m_curGround.m_textlineOne != null)
             {
                 m_curGround.m_textlineOne.showtxt.Visible = true;
                 m_curGround.m_textlineOne.m_IsAddTxtLine = true;
