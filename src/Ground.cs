@@ -1333,8 +1333,8 @@ namespace ElteRel
             
             bool newjudge1 = File.Exists(needpath1);
             bool newjudge2 = File.Exists(needpath2);
-            bool newjudge3 = File.Exists(needpath4);
-            bool newjudge4 = File.Exists(needpath3);
+            bool newjudge4 = File.Exists(needpath4);
+            bool newjudge3 = File.Exists(needpath3);
             if (newjudge1)
             {
                 retpath = needpath1;
@@ -1343,11 +1343,11 @@ namespace ElteRel
             {
                 retpath = needpath2;
             }
-            else if (newjudge3)
+            else if (newjudge4)
             {
                 retpath = needpath4;
             }
-            else if (newjudge4)
+            else if (newjudge3)
             {
                 retpath = needpath3;
             }
@@ -1380,21 +1380,21 @@ namespace ElteRel
                     Array.Sort(Newys);
                     if (Newxs.Length > 1 && Newys.Length > 1)
                     {
-                        float cheakX = 0;
-                        PointH cheakPT = new PointH();
+                        float checkX = 0;
+                        PointH checkPT = new PointH();
                         for (int i = 0; i < Newxs.Length - 1; i++)
                         {
-                            cheakX = (Newxs[i] + Newxs[i + 1]) / 2;
-                            float cheakY = 0;
+                            checkX = (Newxs[i] + Newxs[i + 1]) / 2;
+                            float checkY = 0;
                             for (int j = 0; j < Newys.Length - 1; j++)
                             {
-                                cheakY = (Newys[j] + Newys[j + 1]) / 2;
-                                cheakPT.X = cheakX;
-                                cheakPT.Y = cheakY;
-                                bool cheakvalue = N_TestTxTInPts(cheakPT);
-                                if (cheakvalue == true)
+                                checkY = (Newys[j] + Newys[j + 1]) / 2;
+                                checkPT.X = checkX;
+                                checkPT.Y = checkY;
+                                bool checkvalue = N_TestTxTInPts(checkPT);
+                                if (checkvalue == true)
                                 {
-                                    m_TextPos = cheakPT;
+                                    m_TextPos = checkPT;
                                     iscalvalue = true;
                                     return iscalvalue;
                                 }
